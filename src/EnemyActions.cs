@@ -387,11 +387,11 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
             }
         }
         lastAttackTime = Time.time;
-        lastAttack = AttackList[AttackCounter];
+        lastAttack = AttackList[counter];
         lastAttack.inflictor = gameObject;
         // Ready returns the unit to IDLE once the attack's duration has passed. Hit cancels this
         // if the unit is struck first.
-        Invoke("Ready", AttackList[AttackCounter].duration);
+        Invoke("Ready", lastAttack.duration);
     }
 
     bool weaponAttackPossible = true;

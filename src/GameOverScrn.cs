@@ -39,6 +39,17 @@ public class GameOverScrn : MonoBehaviourPun
     {
         levelController = FindObjectOfType<LevelController>();
 
+        // The endless game ends here: the better score is kept, and reaching the level's unlock
+        // score opens the next one.
+        if (levelController.levelType == LevelType.INFINITE)
+        {
+            int n = levelController.levelNumber;
+            SaveController.highScoreInfinite[n] = Mathf.Max(SaveController.highScoreInfinite[n], levelController.score);
+            if (levelController.score >= SaveController.infiniteLevelsUnlockScore[n])
+                SaveController.infiniteLevelsUnlock[n + 1] = 0;
+            SaveController.SaveData();
+        }
+
         // Fade in Gameover.
         canvasGroup.DOFade(1, 1);
 

@@ -84,6 +84,13 @@ public class LevelController : MonoBehaviourPunCallbacks
     void Awake()
     {
         SaveController.LoadData();
+        // The menu names the level in currentLevelString ("StoryLevel2", "InfiniteLevel5"); unset,
+        // the scene's own values stay.
+        if (!string.IsNullOrEmpty(SaveController.currentLevelString))
+        {
+            levelType = SaveController.currentLevelString.StartsWith("Infinite") ? LevelType.INFINITE : LevelType.LEVEL;
+            levelNumber = int.Parse(System.Text.RegularExpressions.Regex.Match(SaveController.currentLevelString, @"\d+").Value);
+        }
         foreach (var player in playerPrefabs)
         {
             var playerhs = player.GetComponent<HealthSystem>();
@@ -128,6 +135,13 @@ public class LevelController : MonoBehaviourPunCallbacks
                     enemyWaveSystem.EnemyWaves[wave].EnemyList.Clear();
                 }
             }
+        }
+        else if (!PhotonNetwork.IsConnected)
+        {
+            // Offline, an endless level starts its hero and its endless waves, as MultiplayerSpawn
+            // does online.
+            spawnPoints[0].SetActive(true);
+            FindObjectOfType<InfiniteWaveSystem>().enabled = true;
         }
     }
 
@@ -184,11 +198,34 @@ public class LevelController : MonoBehaviourPunCallbacks
         }
     }
 
+    [PunRPC]
+    void DisableWaitScreen()
+    {
+        uIManager.CloseMenu("WaitForPlayer");
+    }
+
+    public override void OnPlayerLeftRoom(Player other)
+    {
+        // The match dropped: the main menu shows its disconnect notice.
+        SaveController.mpDisconnect = true;
+        PhotonNetwork.Disconnect();
+        LO_LoadingScreen.LoadScene("MainMenu");
+    }
+
     public void UpdateScore(int xp)
     {
         score = score + xp;
         // score starts at -1, so the first award shows one less than the xp earned.
         scoreText.text = score.ToString();
+        // Each client's score reaches both clients, as actor 1's firstScore or actor 2's secondScore.
+        if (PhotonNetwork.IsConnected)
+            photonView.RPC("SyncScore", RpcTarget.All, PhotonNetwork.LocalPlayer.ActorNumber, score);
+    }
+
+    [PunRPC]
+    void SyncScore(int actorNumber, int actorScore)
+    {
+        if (actorNumber == 1) firstScore = actorScore; else secondScore = actorScore;
     }
 
    

@@ -23,7 +23,7 @@ public class StageFinishedController : MonoBehaviour
             if (!PhotonNetwork.IsMasterClient)
                 continueButton.SetActive(false);
         }
-        string current = SceneManager.GetActiveScene().name;
+        string current = SceneManager.GetActiveScene().name.Replace("MP", "");
         // The level number is the last character of the scene name, so only levels 1 to 9 parse.
         string nr = current.Substring(current.Length - 1);
         // Level 2 has no next stage, so Continue is hidden.
@@ -53,7 +53,7 @@ public class StageFinishedController : MonoBehaviour
 
     public void NextLevel()
     {
-        string current = SceneManager.GetActiveScene().name;
+        string current = SceneManager.GetActiveScene().name.Replace("MP", "");
         string nr = current.Substring(current.Length - 1);
         Debug.Log("LEVELNR " + nr);
         Debug.Log(current.Remove(current.Length - 1));
