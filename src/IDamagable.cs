@@ -1,0 +1,4 @@
+public interface IDamagable<T>
+{
+    void Hit(T damage);
+}
