@@ -38,6 +38,11 @@ public class EnemyAI : EnemyActions, IDamagable<DamageObject>
         {
             return;
         }
+        // A block lasts as long as a hit's recovery (Hit keeps lastAttackTime).
+        if (enemyState == UNITSTATE.DEFEND && Time.time - lastAttackTime > hitRecoveryTime)
+        {
+            Ready();
+        }
         if (enemyState != UNITSTATE.IDLE && enemyState != UNITSTATE.WALK)
         {
             return;

@@ -219,6 +219,9 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
         EnemyManager.getActiveEnemies();
 
         enemyAI = GetComponent<EnemyAI>();
+        // A remote copy stays where it is until the owner's first stream arrives.
+        networkPosition = rb.position;
+        networkRotation = rb.rotation;
 
         // This runs once at start, so an enemy flagged this way can also block while in the middle
         // of its own attack.
