@@ -12,6 +12,8 @@ public class Inventory : MonoBehaviour
 
     void Start()
     {
+        // A prefab can't hold the scene's HUD, and LevelController adds its hidden inventory in code: take the HUD's.
+        if (inventoryImageContainer == null) inventoryImageContainer = GameObject.Find("Inventory")?.transform;
         Reinitialize();
     }
 
