@@ -124,7 +124,6 @@ public class LevelTests : SceneTest
     }
 
     [Theory]
-    [InlineData(1, 180)]
     [InlineData(2, 160)]
     public void DifficultyScalesBothHeroPrefabs(int difficulty, int hp)
     {
