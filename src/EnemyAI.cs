@@ -107,7 +107,8 @@ public class EnemyAI : EnemyActions, IDamagable<DamageObject>
         {
             levelController.UpdateScore(xp);
         }
-        if (isBoss)
+        // The boss intro is offline only, and so is its exit.
+        if (isBoss && !PhotonNetwork.IsConnected)
         {
             levelController.ExitBossBattle();
         }

@@ -75,6 +75,9 @@ public class OnlineTests : SceneTest
         Assert.All(Object.FindObjectsOfType<PlayerMovement>(), m => Assert.True(m.enabled));
         Assert.Equal("", Do("click PauseButton"));
         Assert.Equal(1f, Time.timeScale);
+        Assert.Equal("", Do("hit Boss 999 unblockable") + Do("hit Enemy5 999"));
+        Engine.Run(0.1f);
+        Assert.True(Open("LevelComplete"));
     }
 
     [Theory]
