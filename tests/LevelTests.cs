@@ -5,7 +5,6 @@ using Xunit;
 
 public class LevelTests : SceneTest
 {
-    static GameObject Go(string name) => GameObject.Find(name);
     static HealthSystem Hp(GameObject hero) => hero.GetComponent<HealthSystem>();
     static string F(params float[] v) => string.Join(" ", v.Select(x => x.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)));
     static Sprite Icon(string bar) => Go(bar).GetComponent<HealthBar>().icon.sprite;

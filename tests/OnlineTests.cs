@@ -6,7 +6,6 @@ using Xunit;
 
 public class OnlineTests : SceneTest
 {
-    static GameObject Go(string name) => GameObject.Find(name);
     static bool Open(string menu) => Find<UIManager>().menus.First(m => m.name == menu).activeSelf;
     static EnemyAI Foe(int wave, int i) => Find<LevelController>().enemyWaveSystem.EnemyWaves[wave].EnemyList[i].GetComponent<EnemyAI>();
     static void Kill(string hero) => Go(hero).GetComponent<PlayerCombat>().Hit(new DamageObject(999, null));

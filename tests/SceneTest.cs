@@ -41,4 +41,6 @@ public abstract class SceneTest
     protected static string Do(string command) => Commands.Execute(command);
 
     protected static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+    protected static GameObject Go(string name) => GameObject.Find(name);
 }
