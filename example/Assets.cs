@@ -5,7 +5,7 @@ using UnityEngine;
 public static class Assets
 {
     public static GameObject[] Heroes = new GameObject[2];
-    public static GameObject Enemy, Boss;
+    public static GameObject Enemy, Boss, Gunman;
     public static Sprite BossSprite, ItemIcon;
     public static Sprite[] PlayerImages = new Sprite[2], PlayerIcons = new Sprite[2];
 
@@ -29,6 +29,15 @@ public static class Assets
         Engine.RegisterAsset("EnemyNames", names);
         Enemy = Foe("Enemy", false, 60, 10, 15, names);
         Boss = Foe("Boss", true, 250, 20, 30, names);
+        Gunman = Foe("Gunman", false, 60, 10, 15, names);
+        var gun = Gunman.GetComponent<EnemyAI>();
+        gun.gunMan = gun.weaponAttack = true;
+        Build.Add<Renderer>("Model", gun.GFX.transform); // the firing check reads its isVisible
+        // The shot comes last, as weaponAttack wants; its box spans 1.7 to 5.3 ahead, so it reaches a hero 2 to 5 units away.
+        var shot = Attack(gun.animator, "Shoot", 12);
+        shot.collDistance = 3.5f;
+        shot.CollSize = 3.6f;
+        gun.AttackList = new[] { gun.AttackList[0], gun.AttackList[1], shot };
         foreach (var e in new[] { "HitEffect", "DefendEffect", "DustEffectLand" }) Engine.RegisterAsset(e, Engine.CreatePrefab(e));
         var gs = ScriptableObject.CreateInstance<GameSettings>();
         gs.name = "GameSettings";
@@ -89,6 +98,9 @@ public static class Assets
         ai.pickARandomName = !boss;
         ai.isBoss = boss;
         if (boss) ai.enemyName = "Big Sal";
+        // The boss blocks plain hits while idle or walking, and strikes back after some blocks.
+        ai.defend = ai.attackAfterDefend = boss;
+        ai.attackAfterDefendChance = boss ? 40 : 0;
         return go;
     }
 

@@ -91,9 +91,11 @@ public static class LevelScenes
             w.AreaCollider = Box("Wave" + k + "Area", ws.transform, new Vector3((end - 6f) / 2f, 1f, 0f), new Vector3(end + 6f, 4f, 8f), true);
             for (int j = 0; j < 2; j++)
             {
-                bool boss = n == 2 && k == waves - 1 && j == 1;
-                var e = Object.Instantiate(boss ? Assets.Boss : Assets.Enemy, new Vector3(Gap * k + 5f + 2f * j, 0f, j), Quaternion.identity, ws.transform);
-                e.name = boss ? "Boss" : "Enemy" + ++count;
+                bool boss = n == 2 && k == waves - 1 && j == 1, gunman = n == 1 && k == 1 && j == 0;
+                var e = Object.Instantiate(boss ? Assets.Boss : gunman ? Assets.Gunman : Assets.Enemy, new Vector3(Gap * k + 5f + 2f * j, 0f, j), Quaternion.identity, ws.transform);
+                // The others keep their numbers: Level1 has Enemy1, Enemy2, Gunman1, Enemy4, ...
+                count++;
+                e.name = boss ? "Boss" : gunman ? "Gunman1" : "Enemy" + count;
                 e.SetActive(false);
                 w.EnemyList.Add(e);
             }

@@ -48,19 +48,45 @@ public class EnemyTests : SceneTest
     }
 
     [Fact]
-    public void DefendBlocksUnlessUnblockableThenHitRecovers()
+    public void BossBlocksAndStrikesBackUnlessUnblockableThenHitRecovers()
     {
-        Story();
-        var e = E("Enemy1");
-        e.defend = true;
-        Do("hit Enemy1 20");
-        Assert.Equal((UNITSTATE.DEFEND, 60), (e.enemyState, Hp(e)));
+        SaveController.currentCheckPoint = 3;
+        SaveController.currentLevelString = "StoryLevel2";
+        Load("Level2");
+        var e = E("Boss");
+        int blocks = 0;
+        // Each block may end in a counter; the counter's attack comes 0.1 s after the block.
+        do
+        {
+            Do("hit Boss 20");
+            Assert.Equal((UNITSTATE.DEFEND, 250), (e.enemyState, Hp(e)));
+            Engine.Run(0.15f);
+        }
+        while (e.enemyState == UNITSTATE.DEFEND && ++blocks < 20);
+        Assert.Equal(UNITSTATE.ATTACK, e.enemyState);
+        Assert.InRange(blocks, 1, 19);
         Assert.NotNull(GameObject.Find("DefendEffect(Clone)"));
-        Do("hit Enemy1 20 unblockable");
-        Assert.Equal((UNITSTATE.HIT, 40, 1), (e.enemyState, Hp(e), Count(e, "Hit1") + Count(e, "Hit2")));
+        Do("hit Boss 20 unblockable");
+        Assert.Equal((UNITSTATE.HIT, 230, 1), (e.enemyState, Hp(e), Count(e, "Hit1") + Count(e, "Hit2")));
         Assert.NotNull(GameObject.Find("HitEffect(Clone)"));
         Assert.InRange(Until(() => e.enemyState != UNITSTATE.HIT), 0.39f, 0.42f);
-        Assert.True(e.transform.position.x > 5.3f, "knocked back, away from the hero");
+        Assert.True(e.transform.position.x > 23.3f, "knocked back, away from the hero");
+    }
+
+    [Fact]
+    public void GunmanInTheLaneShootsTheHeroFromRange()
+    {
+        var hero = Story();
+        Do("hit Enemy1 60");
+        Do("hit Enemy2 60");
+        Engine.Step();
+        Engine.Step();
+        Assert.Equal("", Do("hit Enemy4 60"));
+        var g = E("Gunman1");
+        int hp = Hp(hero);
+        Until(() => Hp(hero) != hp);
+        Assert.Equal((12, 0, 0), (hp - Hp(hero), Count(g, "Punch1"), Count(g, "Punch2")));
+        Assert.True(Vector3.Distance(g.transform.position, hero.position) > 2f);
     }
 
     [Fact]
@@ -110,7 +136,7 @@ public class EnemyTests : SceneTest
         Assert.Equal(new[] { "Enemy1", "Enemy2" }, Object.FindObjectsOfType<EnemyAI>().Select(e => e.name).OrderBy(n => n));
         for (int n = 1; n <= 6; n++)
         {
-            Assert.Equal("", Do("hit Enemy" + n + " 60"));
+            Assert.Equal("", Do("hit " + (n == 3 ? "Gunman1" : "Enemy" + n) + " 60"));
             Engine.Step();
             Engine.Step();
             Assert.Equal(new[] { 1, 2, 1, 2, 1, 0 }[n - 1], Alive());
