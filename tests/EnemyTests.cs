@@ -136,7 +136,7 @@ public class EnemyTests : SceneTest
         Assert.Equal(new[] { "Enemy1", "Enemy2" }, Object.FindObjectsOfType<EnemyAI>().Select(e => e.name).OrderBy(n => n));
         for (int n = 1; n <= 6; n++)
         {
-            Assert.Equal("", Do("hit " + (n == 3 ? "Gunman1" : "Enemy" + n) + " 60"));
+            Assert.Equal("", Do("hit " + EnemyName(n) + " 60"));
             Engine.Step();
             Engine.Step();
             Assert.Equal(new[] { 1, 2, 1, 2, 1, 0 }[n - 1], Alive());

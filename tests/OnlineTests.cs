@@ -18,13 +18,13 @@ public class OnlineTests : SceneTest
         Engine.Run(0.1f);
     }
 
-    // Beats the first n enemies, wave by wave (Level1's third is its gunman).
+    // Beats the first n enemies, wave by wave.
     static void Clear(int n)
     {
         for (int i = 1; i <= n; i++)
         {
             if (i % 2 == 1) Engine.Run(0.1f);
-            Assert.Equal("", Do("hit " + (i == 3 && Go("Gunman1") != null ? "Gunman1" : "Enemy" + i) + " 999"));
+            Assert.Equal("", Do("hit " + EnemyName(i) + " 999"));
         }
         Engine.Run(0.1f);
     }

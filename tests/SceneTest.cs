@@ -43,4 +43,7 @@ public abstract class SceneTest
     protected static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
     protected static GameObject Go(string name) => GameObject.Find(name);
+
+    // The name of a level's i-th enemy, wave by wave: Level1's third is its gunman.
+    protected static string EnemyName(int i) => i == 3 && Go("Gunman1") != null ? "Gunman1" : "Enemy" + i;
 }
