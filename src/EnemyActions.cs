@@ -420,6 +420,12 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
             CancelInvoke();
             StopAllCoroutines();
             animator.StopAllCoroutines();
+            // A stopped knockdown, stun or electrocute no longer reaches its own line that turns
+            // collisions with enemies back on.
+            if (enemyState == UNITSTATE.KNOCKDOWNGROUNDED || enemyState == UNITSTATE.STUN || enemyState == UNITSTATE.ELECTROCUTE)
+            {
+                enemyAI.IgnoreEnemyCollision(false);
+            }
             Move(Vector3.zero, 0);
             lastAttackTime = Time.time;
 
@@ -1093,7 +1099,8 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
             stream.SendNext(rb.position);
             stream.SendNext(rb.rotation);
             stream.SendNext(rb.velocity);
-            stream.SendNext(PunExtensions.GetPhotonView(target).ViewID);
+            // View ID 0 stands for no target, when no living player was found.
+            stream.SendNext(target != null ? PunExtensions.GetPhotonView(target).ViewID : 0);
             if (SaveController.mpLevelType == 0)
             {
                 stream.SendNext(gameObject.activeInHierarchy);
@@ -1128,7 +1135,7 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
 
             // The target is resolved from its view ID on every update, so all clients chase the
             // same player.
-            target = PhotonNetwork.GetPhotonView(targetId).gameObject;
+            target = targetId != 0 ? PhotonNetwork.GetPhotonView(targetId).gameObject : null;
 
 
             // The position is pushed forward by velocity times transit time. For example, a speed

@@ -75,30 +75,35 @@ public class GameOverScrn : MonoBehaviourPun
     }
 
     /// <summary>
-    /// Also callable as an RPC. Needs levelController from OnEnable, at least two entries in
-    /// PlayerList, and selections within playerImages; a tie ranks player one first.
+    /// Also callable as an RPC. Needs levelController from OnEnable and selections within
+    /// playerImages; a tie ranks player one first.
     /// </summary>
     [PunRPC]
     public void UpdateUI()
     {
+        // Names go by actor number, as the scores do; a player who has left the room is no longer
+        // in the list, and their name is left blank.
+        string firstName = "", secondName = "";
+        foreach (var player in PhotonNetwork.PlayerList)
+            if (player.ActorNumber == 1) firstName = player.NickName; else secondName = player.NickName;
         if (levelController.firstScore >= levelController.secondScore)  // Player One Wins
         {
             firstPlayerScore.text = levelController.firstScore.ToString();
-            firstPlayerName.text = PhotonNetwork.PlayerList[0].NickName;
+            firstPlayerName.text = firstName;
             firstPlayerImage.sprite = playerImages[SaveController.mpFirstPlayerSelected];
 
             secondPlayerScore.text = levelController.secondScore.ToString();
-            secondPlayerName.text = PhotonNetwork.PlayerList[1].NickName;
+            secondPlayerName.text = secondName;
             secondPlayerImage.sprite = playerImages[SaveController.mpSecondPlayerSelected];
         }
         else  // Player Two Wins
         {
             firstPlayerScore.text = levelController.secondScore.ToString();
-            firstPlayerName.text = PhotonNetwork.PlayerList[1].NickName;
+            firstPlayerName.text = secondName;
             firstPlayerImage.sprite = playerImages[SaveController.mpSecondPlayerSelected];
             
             secondPlayerScore.text = levelController.firstScore.ToString();
-            secondPlayerName.text = PhotonNetwork.PlayerList[0].NickName;
+            secondPlayerName.text = firstName;
             secondPlayerImage.sprite = playerImages[SaveController.mpFirstPlayerSelected];
         }
         mpGO.SetActive(true);

@@ -17,7 +17,7 @@ public class LevelController : MonoBehaviourPunCallbacks
     private Inventory previousPlayerInventory; 
     public LevelType levelType;
     public int levelNumber;
-    public int score = -1;
+    public int score = 0;
     private Text scoreText;
     private CameraFollow cameraFollow;
     private Camera currentCamera;
@@ -31,6 +31,7 @@ public class LevelController : MonoBehaviourPunCallbacks
     private float initialFov;
     public float bossFOV = 30f;
     private EnemyAI enemyAI;
+    private Coroutine focusCoroutine;
 
     private float cameraHeightOffset;
     public float cameraBossHeightOffset;
@@ -120,9 +121,8 @@ public class LevelController : MonoBehaviourPunCallbacks
             // their trigger areas turned off so they never spawn again.
             if (SaveController.currentCheckPoint - previousSpawnPoints > 0)
             {
-                // Only the first secondSpawnPointWave waves are cleared, which covers one skipped
-                // checkpoint.
-                for (var wave = 0; wave < secondSpawnPointWave; wave++)
+                // Every wave before the start wave is cleared, however many checkpoints are skipped.
+                for (var wave = 0; wave < enemyWaveSystem.currentWave; wave++)
                 {
                     foreach (var enemy in enemyWaveSystem.EnemyWaves[wave].EnemyList)
                     {
@@ -215,7 +215,6 @@ public class LevelController : MonoBehaviourPunCallbacks
     public void UpdateScore(int xp)
     {
         score = score + xp;
-        // score starts at -1, so the first award shows one less than the xp earned.
         scoreText.text = score.ToString();
         // Each client's score reaches both clients, as actor 1's firstScore or actor 2's secondScore.
         if (PhotonNetwork.IsConnected)
@@ -239,7 +238,7 @@ public class LevelController : MonoBehaviourPunCallbacks
         if (levelType == LevelType.INFINITE)
             return;
 
-        StartCoroutine(FocusCoroutine(enemy));
+        focusCoroutine = StartCoroutine(FocusCoroutine(enemy));
     }
 
     IEnumerator FocusCoroutine(GameObject enemy)
@@ -295,8 +294,9 @@ public class LevelController : MonoBehaviourPunCallbacks
     {
         if (PhotonNetwork.IsConnected || levelType == LevelType.INFINITE)
             return;
-        // Stopping all coroutines ends FocusCoroutine if the panel is dismissed early.
-        StopAllCoroutines();
+        // Stopping FocusCoroutine ends the intro if the panel is dismissed early; a hero switch
+        // running beside it goes on.
+        StopCoroutine(focusCoroutine);
 
         StartCoroutine(EnterBossBattle());
     }

@@ -56,18 +56,16 @@ public class MultiplayerSpawn : MonoBehaviourPunCallbacks
             UIManager.CloseMenu("WaitForPlayer");
             UIManager.ShowMenu("HUD");
 
-            int i = 0;
             GameObject[] playerObjects = GameObject.FindGameObjectsWithTag("Player");
 
 
             foreach(GameObject playerObj in playerObjects)
             {
-                // Only networked player objects are collected, and their order comes from the
-                // scene search, so which one is players[0] is not fixed.
+                // Only networked player objects are collected, each at its owner's actor number,
+                // so players[0] is actor 1's hero on both clients whatever the scene search order.
                 if (playerObj.GetPhotonView() != null)
                 {
-                    players[i] = playerObj;
-                    i++;
+                    players[playerObj.GetPhotonView().OwnerActorNr - 1] = playerObj;
                 }
             }
 

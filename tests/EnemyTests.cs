@@ -118,6 +118,21 @@ public class EnemyTests : SceneTest
         Assert.True(e.transform.position.x > 6f);
     }
 
+    [Theory]
+    [InlineData("stun", UNITSTATE.STUN, "")]
+    [InlineData("knockdown", UNITSTATE.KNOCKDOWNGROUNDED, "ground")]
+    public void HitCuttingAStunOrKnockdownGivesEnemyCollisionsBack(string effect, UNITSTATE state, string hit)
+    {
+        Story();
+        var e = E("Enemy1");
+        int layer = LayerMask.NameToLayer("Enemy");
+        Do("hit Enemy1 5 " + effect);
+        Until(() => e.enemyState == state);
+        Assert.True(Physics.GetIgnoreLayerCollision(layer, layer));
+        Do("hit Enemy1 5 " + hit);
+        Assert.False(Physics.GetIgnoreLayerCollision(layer, layer));
+    }
+
     [Fact]
     public void SixthHitOnMayKnockDown()
     {
@@ -166,7 +181,7 @@ public class EnemyTests : SceneTest
         if (spawned == 0) return;
         Assert.Equal("", Do("hit Enemy(Clone) 60"));
         Engine.Step();
-        Assert.Equal((19, 2), (Find<LevelController>().score, Alive()));
+        Assert.Equal((20, 2), (Find<LevelController>().score, Alive()));
         Engine.Run(1.1f);
         Assert.Equal(2, Object.FindObjectsOfType<EnemyAI>().Length);
     }

@@ -91,6 +91,8 @@ public class LevelTests : SceneTest
         var boss = Go("Boss").GetComponent<EnemyAI>();
         var hero = Go("Hero1");
         string Rig() => F(lc.frontCollider.position.z, lc.backCollider.position.z, cf.heightOffset, cf.distanceToTarget, cam.fieldOfView);
+        // Checkpoint 3 starts at wave 2: both waves before it are gone.
+        Assert.All(lc.enemyWaveSystem.EnemyWaves.Take(2), w => Assert.False(w.EnemyList.Any() || w.AreaCollider.enabled));
         Assert.False(Find<PlayerMovement>().enabled || boss.enabled);
         Assert.Equal("BossFight is not interactable", Do("click BossFight"));
         Engine.Run(3f);
@@ -110,6 +112,20 @@ public class LevelTests : SceneTest
         Assert.Equal("", Do("hit Boss 1000 unblockable"));
         Engine.Run(1.5f);
         Assert.Equal("4.5 -4.5 2 10 60", Rig());
+    }
+
+    [Fact]
+    public void SwitchDuringTheBossIntroCompletesWhenTheFightBegins()
+    {
+        Story("Level2", 3);
+        Engine.Run(3f);
+        Assert.Equal("", Do("click ButtonSwitch") + Do("click BossFight"));
+        Engine.Run(3f);
+        var h0 = Go("Hero0(Clone)");
+        Assert.Equal(new[] { h0 }, GameObject.FindGameObjectsWithTag("Player"));
+        Assert.Equal(UNITSTATE.IDLE, h0.GetComponent<UnitState>().currentState);
+        Assert.All(EnemyManager.enemyList, e => Assert.Same(h0, e.GetComponent<EnemyAI>().target));
+        Assert.True(Find<LevelController>().switchButton.interactable);
     }
 
     [Fact]

@@ -51,7 +51,7 @@ public class OnlineTests : SceneTest
         var p = Find<MultiplayerSpawn>().players;
         Assert.Equal((false, true), (Open("WaitForPlayer"), Open("HUD")));
         Assert.Contains(hero.gameObject, p);
-        Assert.NotEqual(p[0], p[1]);
+        Assert.Equal(new[] { 1, 2 }, p.Select(h => h.GetPhotonView().OwnerActorNr));
         var ws = Find<LevelController>().enemyWaveSystem;
         bool story = level.StartsWith("Level");
         Assert.Equal((story, !story), (ws.gameObject.activeSelf, Find<InfiniteWaveSystem>().enabled));
@@ -77,18 +77,19 @@ public class OnlineTests : SceneTest
         Assert.Equal("", Do("hit Boss 999 unblockable") + Do("hit Enemy5 999"));
         Engine.Run(0.1f);
         Assert.True(Open("LevelComplete"));
+        Assert.False(Find<StageFinishedController>().continueButton.activeSelf);
     }
 
     [Theory]
-    [InlineData(30, "Player2 30 Player1 19", 1)]
-    [InlineData(19, "Player1 19 Player2 19", 0)]
+    [InlineData(30, "Player2 30 Player1 20", 1)]
+    [InlineData(20, "Player1 20 Player2 20", 0)]
     public void GameOverRanksTheBetterScoreFirstAndATieToPlayerOne(int remote, string ranking, int image)
     {
         Play("1 Level1MP");
         Assert.Equal("", Do("hit Enemy1 999"));
         Assert.Equal("", Do("remote-score " + remote));
         var lc = Find<LevelController>();
-        Assert.Equal((19, 19, remote), (lc.score, lc.firstScore, lc.secondScore));
+        Assert.Equal((20, 20, remote), (lc.score, lc.firstScore, lc.secondScore));
         Kill("Player1");
         var g = Find<GameOverScrn>();
         Assert.True(g.mpGO.activeSelf);
@@ -105,7 +106,21 @@ public class OnlineTests : SceneTest
         var e = Foe(0, 0);
         e.Hit(new DamageObject(999, Go(striker)));
         var lc = Find<LevelController>();
-        Assert.Equal((true, -1, 0, 0), (e.isDead, lc.score, lc.firstScore, lc.secondScore));
+        Assert.Equal((true, 0, 0, 0), (e.isDead, lc.score, lc.firstScore, lc.secondScore));
+    }
+
+    [Fact]
+    public void GameOverNamesTheRemainingPlayerWhenTheOtherHasLeft()
+    {
+        Play("2 Level1MP");
+        Assert.Equal("", Do("remote-score 30"));
+        // Actor 1 is gone from the list before this client handles the leave.
+        Find<LevelController>().enabled = false;
+        PhotonNetwork.RemovePlayer(1);
+        Kill("Player2");
+        var g = Find<GameOverScrn>();
+        Assert.True(g.mpGO.activeSelf);
+        Assert.Equal(" 30 Player2 0", string.Join(" ", g.firstPlayerName.text, g.firstPlayerScore.text, g.secondPlayerName.text, g.secondPlayerScore.text));
     }
 
     [Fact]
@@ -121,6 +136,9 @@ public class OnlineTests : SceneTest
         Assert.NotEqual(e3.target, e2.target);
         e2.OnPhotonSerializeView(Stream(e3), default);
         Assert.Equal((e3.target, false), (e2.target, e2.gameObject.activeSelf));
+        e3.target = null;
+        e2.OnPhotonSerializeView(Stream(e3), default);
+        Assert.Null(e2.target);
         void Rpc(string m, UNITSTATE s, params object[] a)
         {
             e.photonView.Receive(m, a);

@@ -50,6 +50,7 @@ public static partial class Physics
     internal static HashSet<int> ignored = new();
     static int Key(int a, int b) => Math.Min(a, b) * 32 + Math.Max(a, b);
     public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { if (ignore) ignored.Add(Key(layer1, layer2)); else ignored.Remove(Key(layer1, layer2)); }
+    public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored.Contains(Key(layer1, layer2));
     // Enabled colliders on active objects in the mask, triggers too.
     static IEnumerable<Collider> Q(int mask) => Engine.All<Collider>().Where(c => c.enabled && (mask & 1 << c.gameObject.layer) != 0);
     public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1) => Q(layerMask).Where(c => (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
