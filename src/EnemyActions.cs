@@ -205,7 +205,7 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
             gameObjects = GameObject.FindGameObjectsWithTag("Player");
             for (int i = 0; i < gameObjects.Length; i++)
             {
-                go = gameObjects[i] as GameObject;
+                go = gameObjects[i];
                 playerCombat = go.GetComponent<PlayerCombat>();
 
                 if (playerCombat != null && !playerCombat.isDead)
@@ -474,7 +474,7 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
                     {
                         if (PhotonNetwork.IsConnected)
                         {
-                            if (PunExtensions.GetPhotonView(d.inflictor).IsMine && SaveController.mpLevelType == 1)
+                            if (d.inflictor.GetPhotonView().IsMine && SaveController.mpLevelType == 1)
                             {
                                 enemyAI.levelController.UpdateScore(enemyAI.xp);
                             }
@@ -540,7 +540,7 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
                         {
                             if (photonView.IsMine)
                             {
-                                photonView.RPC("KnockDownPhoton", RpcTarget.All, new object[] { PunExtensions.GetPhotonView(d.inflictor).ViewID });
+                                photonView.RPC("KnockDownPhoton", RpcTarget.All, new object[] { d.inflictor.GetPhotonView().ViewID });
                             }
                         }
                         else
@@ -556,7 +556,7 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
                     {
                         if (photonView.IsMine)
                         {
-                            photonView.RPC("KnockDownPhoton", RpcTarget.All, new object[] { PunExtensions.GetPhotonView(d.inflictor).ViewID });
+                            photonView.RPC("KnockDownPhoton", RpcTarget.All, new object[] { d.inflictor.GetPhotonView().ViewID });
                         }
                     }
                     else
@@ -969,9 +969,7 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
         // radius lets it register ground beneath the feet.
         var extraHeightOfCapsule = capsule.bounds.extents.y - tolerance;
 
-        var collisionLayerMask = CollisionLayer;
-
-        if (Physics.CheckCapsule(capsule.bounds.center, capsule.bounds.center + Vector3.down * extraHeightOfCapsule, capsule.radius, collisionLayerMask))
+        if (Physics.CheckCapsule(capsule.bounds.center, capsule.bounds.center + Vector3.down * extraHeightOfCapsule, capsule.radius, CollisionLayer))
         {
             isGrounded = true;
             return true;
@@ -1100,7 +1098,7 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
             stream.SendNext(rb.rotation);
             stream.SendNext(rb.velocity);
             // View ID 0 stands for no target, when no living player was found.
-            stream.SendNext(target != null ? PunExtensions.GetPhotonView(target).ViewID : 0);
+            stream.SendNext(target != null ? target.GetPhotonView().ViewID : 0);
             if (SaveController.mpLevelType == 0)
             {
                 stream.SendNext(gameObject.activeInHierarchy);
@@ -1152,9 +1150,8 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
     /// </summary>
     void WriteLastAttack()
     {
-        var lastAttack = new DamageObject(damage, gameObject);
+        lastAttack = new DamageObject(damage, gameObject);
         lastAttack.animTrigger = animTrigger;
-        this.lastAttack = lastAttack;
         this.lastAttack.comboResetTime = comboResetTime;
         this.lastAttack.hitSFX = hitSFX;
         this.lastAttack.knockDown = knockDown;

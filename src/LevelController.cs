@@ -157,7 +157,7 @@ public class LevelController : MonoBehaviourPunCallbacks
         primaryPlayerHealthBarSlider = GameObject.Find("PlayerHealthBar").GetComponent<Slider>();
         secondaryPlayerHealthBarSlider = GameObject.Find("SecondaryPlayerHealthBar").transform.GetChild(0).GetComponent<Slider>();
 
-        cameraFollow = FindObjectOfType<CameraFollow>().GetComponent<CameraFollow>();
+        cameraFollow = FindObjectOfType<CameraFollow>();
 
         // This hidden Inventory holds the items of whichever hero is offstage; it is swapped with
         // the active hero's inventory on every switch.
@@ -249,7 +249,7 @@ public class LevelController : MonoBehaviourPunCallbacks
 
         // Player movement is frozen for the whole intro and is turned back on at the end of
         // EnterBossBattle.
-        playerMovement = (FindObjectOfType<PlayerMovement>()).GetComponent<PlayerMovement>();
+        playerMovement = FindObjectOfType<PlayerMovement>();
         playerMovement.enabled = false;
         playerMovement.rb.velocity = Vector3.zero;
         playerMovement.animator.SetAnimatorFloat("MovementSpeed", 0f);
