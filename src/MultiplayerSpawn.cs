@@ -83,21 +83,21 @@ public class MultiplayerSpawn : MonoBehaviourPunCallbacks
                 SaveController.storyMPPlayers = 0;
                 EnemyWaveSystem eWaveSystem = enemyWaveSystem.GetComponent<EnemyWaveSystem>();
 
-                for (int i1 = 0; i1 < eWaveSystem.EnemyWaves.Length; i1++)
+                for (int i = 0; i < eWaveSystem.EnemyWaves.Length; i++)
                 {
-                    foreach (GameObject balloon in eWaveSystem.EnemyWaves[i1].EnemyList)
+                    foreach (GameObject enemy in eWaveSystem.EnemyWaves[i].EnemyList)
                     {
-                        if (balloon.GetComponent<EnemyAI>() != null)
+                        if (enemy.GetComponent<EnemyAI>() != null)
                         {
                             // Alternates targets across all waves: the 1st, 3rd, 5th enemy go to
                             // players[0] and the 2nd, 4th, 6th to players[1].
                             if (SaveController.storyMPPlayers % 2 == 0)
                             {
-                                balloon.GetComponent<EnemyAI>().target = players[0];
+                                enemy.GetComponent<EnemyAI>().target = players[0];
                             }
                             else
                             {
-                                balloon.GetComponent<EnemyAI>().target = players[1];
+                                enemy.GetComponent<EnemyAI>().target = players[1];
                             }
                             SaveController.storyMPPlayers++;
                         }
