@@ -931,7 +931,7 @@ public class EnemyActions : MonoBehaviourPunCallbacks, IPunObservable
         // not.
         int layerMask = 1 << gameObject.layer;
 
-        Collider[] hit = Physics.OverlapSphere(transform.position + new Vector3(0.0f, 1f, 0.0f) + offset, 0.3f, layerMask);
+        Collider[] hit = Physics.OverlapSphere(transform.position + Vector3.up + offset, 0.3f, layerMask);
 
         bool enemy = false;
         for (int i = 0; i < hit.Length; i++)

@@ -62,7 +62,7 @@ public class NPCOutOfScene : MonoBehaviour
         {
             //LookAt
             float turnSpeed = 10;
-            Vector3 newDir = Vector3.RotateTowards(transform.forward, Vector3.right * -1, turnSpeed * Time.deltaTime, 0.0F);
+            Vector3 newDir = Vector3.RotateTowards(transform.forward, Vector3.left, turnSpeed * Time.deltaTime, 0.0F);
             transform.rotation = Quaternion.LookRotation(newDir);
 
             t += Time.deltaTime;
